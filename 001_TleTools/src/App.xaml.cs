@@ -1,0 +1,4 @@
+namespace TleTools {
+    public partial class App : System.Windows.Application {
+    }
+}
