@@ -501,6 +501,8 @@ namespace TleTools
             // Owner is set only after ShowDialog has returned, so the dialog has no owner while it
             // is open.
             options.Owner = this;
+            // Reloaded so that File > Advanced, which writes the whole dictionary, keeps what the dialog saved.
+            Options = Files.ReadDictionaryFromFile(dataPath + @"\Configuration\Options.txt");
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ namespace TleTools
 {
     /// <summary>
     /// NameNoradData
+    /// One entry from a list file: the name to write out and the five-digit NORAD number as text.
     /// </summary>
     public struct NameNoradData
     {
