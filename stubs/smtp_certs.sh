@@ -7,7 +7,8 @@ set -e
 mkdir -p "$1"
 cd "$1"
 if [ ! -f localhost.pem ]; then
-    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=TleTools local CA" \
+    # Mono's store finds a CA by its subject: each CA made here gets its own.
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=TleTools local CA $(date +%s%N)" \
         -keyout ca.key -out ca.pem 2>/dev/null
     openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout localhost.key -out localhost.csr 2>/dev/null
     printf 'subjectAltName=DNS:localhost\nbasicConstraints=CA:FALSE\n' > localhost.ext

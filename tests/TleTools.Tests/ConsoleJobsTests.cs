@@ -124,7 +124,7 @@ namespace TleTools.Tests
                 string ftpFolder = Path.Combine(user.Root, "ftp");
                 Directory.CreateDirectory(ftpFolder);
                 int port = Programs.FreePort();
-                using (Process ftp = Programs.StartServer("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p " + port +
+                using (Programs.StartServer("/usr/bin/python3", "-m pyftpdlib -i 127.0.0.1 -p " + port +
                                                           " -u ftp-user -P ftp-password -w -d \"" + ftpFolder + "\"", port))
                 {
                     user.UseSpaceTrack(spaceTrack, "Amateur.txt", "ISS, 25544");
@@ -132,7 +132,6 @@ namespace TleTools.Tests
                                     "FTP User Name", "ftp-user", "FTP Password", "ftp-password");
 
                     string log = user.Run();
-                    ftp.Kill();
 
                     Assert.Contains("FTP Upload OK  (response.StatusCode: ClosingData)", log);
                     Assert.Equal(File.ReadAllText(user.TleListPath("Amateur.txt")),
@@ -151,7 +150,7 @@ namespace TleTools.Tests
                 Process.Start(new ProcessStartInfo("bash", "\"" + Path.Combine(Programs.Root, "stubs", "smtp_certs.sh") + "\" \"" + certificates + "\"")
                               { UseShellExecute = false }).WaitForExit();
                 string maildir = Path.Combine(user.Root, "mail");
-                using (Process smtp = Programs.StartServer("/usr/bin/python3", "\"" + Path.Combine(Programs.Root, "stubs", "smtp_server.py") +
+                using (Programs.StartServer("/usr/bin/python3", "\"" + Path.Combine(Programs.Root, "stubs", "smtp_server.py") +
                                                            "\" \"" + Path.Combine(certificates, "localhost.pem") + "\" \"" +
                                                            Path.Combine(certificates, "localhost.key") + "\" mail-user mail-password \"" + maildir + "\"", 25))
                 {
@@ -167,7 +166,6 @@ namespace TleTools.Tests
 
                     user.SetOptions("Email Only Errors", "True");
                     log = user.Run();
-                    smtp.Kill();
                     Assert.Contains("Email Errors Only: ON - No Errors - No email sent.", log);
                     Assert.Single(Directory.GetFiles(Path.Combine(maildir, "new")));
                 }

@@ -37,18 +37,18 @@ namespace TleTools.Tests
         }
 
         /// <summary>
-        /// Starts a server and waits until it takes connections on the port.
+        /// Starts a server and waits until it takes connections on the port; disposing it ends it.
         /// </summary>
-        public static Process StartServer(string fileName, string arguments, int port)
+        public static IDisposable StartServer(string fileName, string arguments, int port)
         {
-            Process process = Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false });
+            Server server = new Server(Process.Start(new ProcessStartInfo(fileName, arguments) { UseShellExecute = false }));
             for (int i = 0; i < 150; i++)
             {
                 try
                 {
                     using (new TcpClient("127.0.0.1", port))
                     {
-                        return process;
+                        return server;
                     }
                 }
                 catch (SocketException)
@@ -56,8 +56,28 @@ namespace TleTools.Tests
                     Thread.Sleep(100);
                 }
             }
-            process.Kill();
+            server.Dispose();
             throw new InvalidOperationException(fileName + " " + arguments + " did not start");
+        }
+
+        private sealed class Server : IDisposable
+        {
+            private readonly Process process;
+
+            public Server(Process process)
+            {
+                this.process = process;
+            }
+
+            public void Dispose()
+            {
+                if (!process.HasExited)
+                {
+                    process.Kill();
+                    process.WaitForExit();
+                }
+                process.Dispose();
+            }
         }
 
         /// <summary>
@@ -103,7 +123,7 @@ namespace TleTools.Tests
         };
 
         private readonly string dataFile = Path.GetTempFileName();
-        private readonly Process server;
+        private readonly IDisposable server;
 
         public string Url { get; private set; }
 
@@ -121,7 +141,7 @@ namespace TleTools.Tests
 
         public void Dispose()
         {
-            server.Kill();
+            server.Dispose();
             File.Delete(dataFile);
         }
     }
