@@ -19,6 +19,7 @@
 #include <limits.h>
 #include <pthread.h>
 #include <stdarg.h>
+#include <stddef.h>
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -81,47 +82,50 @@ static void make_parents(const char *path)
     }
 }
 
-int open(const char *path, int flags, ...)
-{
-    char buf[PATH_MAX];
-    mode_t mode = 0;
-    va_list ap;
-    REAL(open);
-
-    if (flags & (O_CREAT | O_TMPFILE)) {
-        va_start(ap, flags);
-        mode = va_arg(ap, mode_t);
-        va_end(ap);
+/* open and open64 take a mode only when they may create the file. */
+#define WRAP_OPEN(name) \
+    int name(const char *path, int flags, ...) \
+    { \
+        char buf[PATH_MAX]; \
+        mode_t mode = 0; \
+        va_list ap; \
+        REAL(name); \
+        if (flags & (O_CREAT | O_TMPFILE)) { \
+            va_start(ap, flags); \
+            mode = va_arg(ap, mode_t); \
+            va_end(ap); \
+        } \
+        return real_##name(winpath(path, buf), flags, mode); \
     }
-    return real_open(winpath(path, buf), flags, mode);
-}
 
-int open64(const char *path, int flags, ...)
-{
-    char buf[PATH_MAX];
-    mode_t mode = 0;
-    va_list ap;
-    REAL(open64);
+#define WRAP0(name) \
+    int name(const char *path) { char buf[PATH_MAX]; REAL(name); return real_##name(winpath(path, buf)); }
 
-    if (flags & (O_CREAT | O_TMPFILE)) {
-        va_start(ap, flags);
-        mode = va_arg(ap, mode_t);
-        va_end(ap);
+#define WRAP1(name, T2) \
+    int name(const char *path, T2 a) { char buf[PATH_MAX]; REAL(name); return real_##name(winpath(path, buf), a); }
+
+#define WRAP_PAIR(name) \
+    int name(const char *from, const char *to) \
+    { \
+        char buf1[PATH_MAX], buf2[PATH_MAX]; \
+        REAL(name); \
+        return real_##name(winpath(from, buf1), winpath(to, buf2)); \
     }
-    return real_open64(winpath(path, buf), flags, mode);
-}
 
-#define WRAP1(ret, name, T2) \
-    ret name(const char *path, T2 a) { char buf[PATH_MAX]; REAL(name); return real_##name(winpath(path, buf), a); }
-
-WRAP1(int, stat, struct stat *)
-WRAP1(int, stat64, struct stat64 *)
-WRAP1(int, lstat, struct stat *)
-WRAP1(int, lstat64, struct stat64 *)
-WRAP1(int, access, int)
-WRAP1(int, chmod, mode_t)
-WRAP1(int, utime, const struct utimbuf *)
-WRAP1(int, utimes, const struct timeval *)
+WRAP_OPEN(open)
+WRAP_OPEN(open64)
+WRAP1(stat, struct stat *)
+WRAP1(stat64, struct stat64 *)
+WRAP1(lstat, struct stat *)
+WRAP1(lstat64, struct stat64 *)
+WRAP1(access, int)
+WRAP1(chmod, mode_t)
+WRAP1(utime, const struct utimbuf *)
+WRAP1(utimes, const struct timeval *)
+WRAP0(rmdir)
+WRAP0(unlink)
+WRAP_PAIR(rename)
+WRAP_PAIR(link)
 
 int mkdir(const char *path, mode_t mode)
 {
@@ -132,34 +136,6 @@ int mkdir(const char *path, mode_t mode)
     if (p != path)
         make_parents(p);
     return real_mkdir(p, mode);
-}
-
-int rmdir(const char *path)
-{
-    char buf[PATH_MAX];
-    REAL(rmdir);
-    return real_rmdir(winpath(path, buf));
-}
-
-int unlink(const char *path)
-{
-    char buf[PATH_MAX];
-    REAL(unlink);
-    return real_unlink(winpath(path, buf));
-}
-
-int rename(const char *from, const char *to)
-{
-    char buf1[PATH_MAX], buf2[PATH_MAX];
-    REAL(rename);
-    return real_rename(winpath(from, buf1), winpath(to, buf2));
-}
-
-int link(const char *from, const char *to)
-{
-    char buf1[PATH_MAX], buf2[PATH_MAX];
-    REAL(link);
-    return real_link(winpath(from, buf1), winpath(to, buf2));
 }
 
 /*
@@ -218,63 +194,40 @@ int closedir(DIR *dir)
 
 /* Copies entry into out with a leading '\' on every name but "." and "..". */
 #define PREFIX_NAME(out, entry) do { \
-        memcpy(&(out), (entry), sizeof (out)); \
-        if (strcmp((entry)->d_name, ".") != 0 && strcmp((entry)->d_name, "..") != 0) \
-            snprintf((out).d_name, sizeof (out).d_name, "\\%s", (entry)->d_name); \
+        memcpy(&(out), (entry), offsetof(__typeof__(out), d_name)); \
+        snprintf((out).d_name, sizeof (out).d_name, \
+                 strcmp((entry)->d_name, ".") && strcmp((entry)->d_name, "..") ? "\\%s" : "%s", (entry)->d_name); \
     } while (0)
 
-struct dirent *readdir(DIR *dir)
-{
-    struct dirent *entry;
-    int i;
-    REAL(readdir);
-
-    entry = real_readdir(dir);
-    i = find_dir(dir);
-    if (entry == NULL || i < 0)
-        return entry;
-    PREFIX_NAME(dirs[i].entry, entry);
-    return &dirs[i].entry;
-}
-
-struct dirent64 *readdir64(DIR *dir)
-{
-    struct dirent64 *entry;
-    int i;
-    REAL(readdir64);
-
-    entry = real_readdir64(dir);
-    i = find_dir(dir);
-    if (entry == NULL || i < 0)
-        return entry;
-    PREFIX_NAME(dirs[i].entry64, entry);
-    return &dirs[i].entry64;
-}
-
-int readdir_r(DIR *dir, struct dirent *entry, struct dirent **result)
-{
-    struct dirent copy;
-    int ret;
-    REAL(readdir_r);
-
-    ret = real_readdir_r(dir, entry, result);
-    if (ret == 0 && *result != NULL && find_dir(dir) >= 0) {
-        PREFIX_NAME(copy, entry);
-        memcpy(entry, &copy, sizeof copy);
+#define WRAP_READDIR(name, type, field) \
+    struct type *name(DIR *dir) \
+    { \
+        struct type *entry; \
+        int i; \
+        REAL(name); \
+        entry = real_##name(dir); \
+        i = find_dir(dir); \
+        if (entry == NULL || i < 0) \
+            return entry; \
+        PREFIX_NAME(dirs[i].field, entry); \
+        return &dirs[i].field; \
     }
-    return ret;
-}
 
-int readdir64_r(DIR *dir, struct dirent64 *entry, struct dirent64 **result)
-{
-    struct dirent64 copy;
-    int ret;
-    REAL(readdir64_r);
-
-    ret = real_readdir64_r(dir, entry, result);
-    if (ret == 0 && *result != NULL && find_dir(dir) >= 0) {
-        PREFIX_NAME(copy, entry);
-        memcpy(entry, &copy, sizeof copy);
+#define WRAP_READDIR_R(name, type) \
+    int name(DIR *dir, struct type *entry, struct type **result) \
+    { \
+        struct type copy; \
+        int ret; \
+        REAL(name); \
+        ret = real_##name(dir, entry, result); \
+        if (ret == 0 && *result != NULL && find_dir(dir) >= 0) { \
+            PREFIX_NAME(copy, entry); \
+            memcpy(entry, &copy, sizeof copy); \
+        } \
+        return ret; \
     }
-    return ret;
-}
+
+WRAP_READDIR(readdir, dirent, entry)
+WRAP_READDIR(readdir64, dirent64, entry64)
+WRAP_READDIR_R(readdir_r, dirent)
+WRAP_READDIR_R(readdir64_r, dirent64)
