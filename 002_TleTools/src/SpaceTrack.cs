@@ -43,8 +43,6 @@ namespace TleTools
 
             try
             {
-                ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
-
                 // The session cookie set by the login goes with the query.
                 CookieContainer cookies = new CookieContainer();
 

@@ -85,7 +85,8 @@ namespace TleTools.Tests
         public void WebDataSourcesSkipCommentLinesAndStopAtABlankLine()
         {
             // The code joins the folder and file name with a backslash, which on Linux is part of one file name.
-            File.WriteAllLines(folder + @"\Configuration\WebDataSources.txt", new[]
+            string dataPath = Path.Combine(folder, "TleTools");
+            File.WriteAllLines(dataPath + @"\Configuration\WebDataSources.txt", new[]
             {
                 "- URL, File Name, YES or NO",
                 "http://example.test/amateur.txt, Celestrak-Amateur.txt, YES",
@@ -94,13 +95,13 @@ namespace TleTools.Tests
                 "http://example.test/after-blank.txt, After.txt, YES"
             });
 
-            List<WebSourcesData> sources = Files.ReturnWebDataSourceList(folder);
+            List<WebSourcesData> sources = Files.ReturnWebDataSourceList(dataPath);
 
             Assert.Equal(2, sources.Count);
             Assert.Equal("http://example.test/amateur.txt", sources[0].webUrl);
-            Assert.Equal(folder + @"\SatData\WebLists\Celestrak-Amateur.txt", sources[0].localFileName);
+            Assert.Equal(dataPath + @"\SatData\WebLists\Celestrak-Amateur.txt", sources[0].localFileName);
             Assert.Equal("YES", sources[0].check);
-            Assert.Equal(folder + @"\SatData\WebLists\Weather.txt", sources[1].localFileName);
+            Assert.Equal(dataPath + @"\SatData\WebLists\Weather.txt", sources[1].localFileName);
             Assert.Equal("NO", sources[1].check);
         }
 
