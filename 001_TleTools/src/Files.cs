@@ -344,18 +344,15 @@ namespace TleTools
 
                     while ((line = sr.ReadLine()) != null)
                     {
-                        if (line.Trim().Length > 5)
+                        // A line with no comma is skipped, so the lines after it are still read.
+                        if (line.Trim().Length > 5 && line.Contains(","))
                         {
-                            // A line longer than five characters with no comma makes IndexOf
-                            // return -1 and Substring throw. The catch below then returns whatever
-                            // was read up to that point.
                             key = line.Substring(0, (line.IndexOf(",")));
                             value = line.Substring(line.IndexOf(","), (line.Length - line.IndexOf(",")));
                             value = value.Substring(1).Trim();
 
-                            // Add throws on a duplicate key, which also ends reading early with a
-                            // partial dictionary.
-                            sorceDataDictionary.Add(key.Trim(), value.Trim());
+                            // A key given twice takes the later value.
+                            sorceDataDictionary[key.Trim()] = value.Trim();
                         }
                     }
                     sr.Close();
@@ -424,17 +421,15 @@ namespace TleTools
                 {
                     while ((line = sr.ReadLine()) != null)
                     {
-                        // Lines starting with "-" are treated as comments. An empty line makes
-                        // Substring(0, 1) throw, and the catch then ends the whole load with the
-                        // sources read so far.
-                        if (line.Substring(0, 1) != "-")
+                        // Lines starting with "-" are treated as comments; lines without the two
+                        // commas, blank ones among them, are skipped.
+                        if (line.IndexOf(",") < line.LastIndexOf(",") && line.Substring(0, 1) != "-")
                         {
                             string tempUrl = line.Substring(0, line.IndexOf(","));
                             webData.webUrl = tempUrl;
 
                             // Expects "url, file, check": the file name lies between the first and
-                            // last comma. With only one comma the length goes negative and
-                            // Substring throws.
+                            // last comma.
                             string tempFileName = line.Substring(line.IndexOf(",") + 1, line.LastIndexOf(",") - line.IndexOf(",") - 1);
                             webData.localFileName = dataPath + @"\SatData\WebLists\" + tempFileName.Trim();
 
@@ -493,7 +488,8 @@ namespace TleTools
             {
                 // Existing configuration files are never overwritten; only missing ones are seeded
                 // from the embedded defaults.
-                CreateFileFromResources(dataPath + @"\Configuration\WebDataSources.txt", "TleTools.Resources.WebDataSources.txt");
+                if (CreateFileFromResources(dataPath + @"\Configuration\WebDataSources.txt", "TleTools.Resources.WebDataSources.txt"))
+                    return true;
             }
             catch (Exception )
             {
@@ -502,7 +498,8 @@ namespace TleTools
 
             try
             {
-                CreateFileFromResources(dataPath + @"\Configuration\Options.txt", "TleTools.Resources.Options.txt");
+                if (CreateFileFromResources(dataPath + @"\Configuration\Options.txt", "TleTools.Resources.Options.txt"))
+                    return true;
             }
             catch (Exception)
             {
@@ -544,20 +541,19 @@ namespace TleTools
 
                 try
                 {
-                    StreamWriter sw = new StreamWriter(dataFilePath);
-
-                    foreach (string line in lines)
+                    using (StreamWriter sw = new StreamWriter(dataFilePath))
                     {
-                        sw.WriteLine(line);
+                        foreach (string line in lines)
+                        {
+                            sw.WriteLine(line);
+                        }
                     }
-
-                    sw.Close();
 
                 }
                 catch (Exception ex)
                 {
-                    // Write failures are only printed to the console, and result is never set, so
-                    // this method always returns false.
+                    // Write failures are printed to the console and returned as true.
+                    result = true;
                     Console.WriteLine("initProgramDataFiles() {0} {1}  {2}",
                         "CreateFileFromResources Exception for ", resourcesPath, ex);
                 }

@@ -159,13 +159,17 @@ namespace TleTools
                         else
                             operatingSystem = "XP";
                         break;
-                    // Any 6.x except 6.0 is reported as "7"; major versions above 6 give an empty
-                    // string.
+                    // 6.2 is also what Windows 10 reports to a program without a manifest; major
+                    // versions above 6 give an empty string.
                     case 6:
                         if (vs.Minor == 0)
                             operatingSystem = "Vista";
-                        else
+                        else if (vs.Minor == 1)
                             operatingSystem = "7";
+                        else if (vs.Minor == 2)
+                            operatingSystem = "8";
+                        else
+                            operatingSystem = "8.1";
                         break;
                     default:
                         break;
@@ -198,10 +202,8 @@ namespace TleTools
         /// <returns></returns>
         private int getOSArchitecture()
         {
-            string pa = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-            // An absent or "x86"-prefixed PROCESSOR_ARCHITECTURE counts as 32-bit, and anything
-            // else as 64-bit. A 32-bit process on 64-bit Windows also sees "x86".
-            return ((String.IsNullOrEmpty(pa) || String.Compare(pa, 0, "x86", 0, 3, true) == 0) ? 32 : 64);
+            // The operating system's width, also for a 32-bit process on 64-bit Windows.
+            return (Environment.Is64BitOperatingSystem ? 64 : 32);
         }
         
 
@@ -259,13 +261,12 @@ namespace TleTools
 
                 string consoleFilePath = Path.Combine(executableLocation, "TleToolsConsole.exe");
 
-                Process p = new Process();
-
-                p = Process.Start(consoleFilePath);
-
-                // Blocks the UI thread until the console exits, so the log reloaded below is
-                // complete.
-                p.WaitForExit();
+                using (Process p = Process.Start(consoleFilePath))
+                {
+                    // Blocks the UI thread until the console exits, so the log reloaded below is
+                    // complete.
+                    p.WaitForExit();
+                }
 
                 // Switching the radio button also fires LogFileRadioButton_Checked, which loads
                 // the log; the read below then loads it again.
@@ -497,10 +498,8 @@ namespace TleTools
         private void OptionsMenuItem_Click(object sender, RoutedEventArgs e)
         {
             Options options = new Options();
-            options.ShowDialog();
-            // Owner is set only after ShowDialog has returned, so the dialog has no owner while it
-            // is open.
             options.Owner = this;
+            options.ShowDialog();
             // Reloaded so that File > Advanced, which writes the whole dictionary, keeps what the dialog saved.
             Options = Files.ReadDictionaryFromFile(dataPath + @"\Configuration\Options.txt");
         }
@@ -513,8 +512,8 @@ namespace TleTools
         private void SpaceTrackListsMenuItem_Click(object sender, RoutedEventArgs e)
         {
             SpaceTrackLists spaceTrackListsWindow = new SpaceTrackLists();
-            spaceTrackListsWindow.ShowDialog();
             spaceTrackListsWindow.Owner = this;
+            spaceTrackListsWindow.ShowDialog();
         }
 
         /// <summary>
@@ -534,8 +533,8 @@ namespace TleTools
             else
             {
                 TaskSchedule taskScheduleWindow = new TaskSchedule();
-                taskScheduleWindow.ShowDialog();
                 taskScheduleWindow.Owner = this;
+                taskScheduleWindow.ShowDialog();
             }
         }
 

@@ -194,6 +194,7 @@ namespace TleTools {
                 }
                 catch {
                     errorFlag = true;
+                    MessageBox.Show("Unable to write:\n\n" + dataPath + @"\SatData\SpaceTrackLists\" + fileName, "Space Track List Error", MessageBoxButton.OK, MessageBoxImage.Hand);
                 }
             }
             return errorFlag;
@@ -391,13 +392,13 @@ namespace TleTools {
         private void WebListsMenuItem_Click(object sender, RoutedEventArgs e) {
             WebLists webListsWindow = new WebLists();
 
-            webListsWindow.ShowDialog();
             webListsWindow.Owner = this;
+            webListsWindow.ShowDialog();
             InitializeSpaceTracksLists(true);         // args = 'updateWebLists = true'
         }
 
         private void DeleteSpaceTrackListButton_Click(object sender, RoutedEventArgs e) {
-            string filePath = dataPath + @"\SatData\SpaceTrackLists\" + SpaceTrackListComboBox.SelectedItem.ToString().Trim();
+            string filePath = dataPath + @"\SatData\SpaceTrackLists\" + Convert.ToString(SpaceTrackListComboBox.SelectedItem).Trim();
             if (File.Exists(filePath)) {
                 MessageBoxResult result = MessageBox.Show("You are about to delete the Space Track List:\n\n" + SpaceTrackListComboBox.SelectedItem.ToString().Trim() + "\n\nDo you wish to continue?", "Space Track List Delete", MessageBoxButton.OKCancel, MessageBoxImage.Exclamation);
                 if (result == MessageBoxResult.OK) {

@@ -83,7 +83,7 @@ namespace TleTools
         /// Replaces any task named "TLE Tools" with one built from the current check boxes; with
         /// both boxes cleared, the old task is deleted and nothing new is registered. The returned
         /// flag is never set to true here, and exceptions from the scheduler propagate to the click
-        /// handler.
+        /// handlers, which show them.
         /// </summary>
         private bool ScheduleTask()
         {
@@ -172,7 +172,7 @@ namespace TleTools
                 FilePathTextBox.Text = startupPath;
             }
 
-            dlg.InitialDirectory = startupPath;
+            dlg.InitialDirectory = Path.GetDirectoryName(startupPath);
             dlg.FileName = startupPath;
 
             dlg.DefaultExt = ".exe";
@@ -201,7 +201,14 @@ namespace TleTools
 
         private void ScheduleTaskMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            ScheduleTask();
+            try
+            {
+                ScheduleTask();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("ERROR - Task not scheduled.\n\n" + ex.Message + "\n\n", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void ExitMenuItem_Click(object sender, RoutedEventArgs e)
@@ -237,7 +244,14 @@ namespace TleTools
 
         private void ScheduleTaskButton_Click(object sender, RoutedEventArgs e)
         {
-           ScheduleTask();
+            try
+            {
+                ScheduleTask();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("ERROR - Task not scheduled.\n\n" + ex.Message + "\n\n", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void RunOnScheduleCheckBox_Checked(object sender, RoutedEventArgs e)

@@ -93,19 +93,20 @@ namespace TleTools
 
             try
             {
-                System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage();
-                System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient(smtpClient);
-
-                msg.From = new System.Net.Mail.MailAddress(mailFrom);
-                msg.To.Add(mailFrom);
-                msg.Subject = subject;
-                msg.Body = content;
-                // Port 25 is fixed whatever server is given, and the only recipient is the sender
-                // address.
-                client.Port = 25;
-                client.Credentials = new NetworkCredential(emailUserName, emailPassword);
-                client.EnableSsl = true;
-                client.Send(msg);
+                using (System.Net.Mail.MailMessage msg = new System.Net.Mail.MailMessage())
+                using (System.Net.Mail.SmtpClient client = new System.Net.Mail.SmtpClient(smtpClient))
+                {
+                    msg.From = new System.Net.Mail.MailAddress(mailFrom);
+                    msg.To.Add(mailFrom);
+                    msg.Subject = subject;
+                    msg.Body = content;
+                    // Port 25 is fixed whatever server is given, and the only recipient is the sender
+                    // address.
+                    client.Port = 25;
+                    client.Credentials = new NetworkCredential(emailUserName, emailPassword);
+                    client.EnableSsl = true;
+                    client.Send(msg);
+                }
             }
             catch
             {
@@ -148,8 +149,8 @@ namespace TleTools
                 string dataStr = ByteArrayToString(data, EncodingType.ASCII);
                 string[] lines = dataStr.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-                //Remove empty lines
-                lines = lines.Where(x => !string.IsNullOrEmpty(x)).ToArray();
+                //Remove empty and blank lines
+                lines = lines.Where(x => !string.IsNullOrWhiteSpace(x)).ToArray();
 
                 List<string> lineList = new List<string>(lines.Length);
                 lineList.AddRange(lines);
@@ -160,8 +161,7 @@ namespace TleTools
 
                 if (extension.ToUpper() == "ALL")
                 {
-                    // The loop stops four lines early so that i + 4 stays within bounds. A
-                    // blank-after-trim line would make Substring(0, 1) throw.
+                    // The loop stops four lines early so that i + 4 stays within bounds.
                     for (int i = 0; i < lineList.Count - 4; i++)
                     {
                         if (lineList[i + 1].Trim().Substring(0, 1) == "1")
@@ -267,14 +267,15 @@ namespace TleTools
                 if ((redirectedUrl.Trim() != url.Trim()))
                 {
                     error = true;
+                    response.Close();
                 }
             }
 
             if (!error)
             {
-                // Bodies of 100 bytes or fewer, and servers that report no length (-1), are
-                // treated as empty and give null.
-                if (response.ContentLength > 100)
+                // Bodies of 100 bytes or fewer are treated as empty and give null; a server that
+                // reports no length (-1), as with chunked encoding, is read to the end.
+                if (response.ContentLength > 100 || response.ContentLength == -1)
                 {
                     using (WebResponse resp = response)
                     {
@@ -285,6 +286,7 @@ namespace TleTools
                     }
                     return memStream.ToArray();
                 }
+                response.Close();
             }
             return null;                        
         }
@@ -298,16 +300,15 @@ namespace TleTools
             
             try
             {
-                StreamWriter outputFile = new StreamWriter(filePath);
-
-                foreach (TleData tle in tleList)
+                using (StreamWriter outputFile = new StreamWriter(filePath))
                 {
-                        outputFile.WriteLine(tle.satName);
-                        outputFile.WriteLine(tle.line1);
-                        outputFile.WriteLine(tle.line2);
+                    foreach (TleData tle in tleList)
+                    {
+                            outputFile.WriteLine(tle.satName);
+                            outputFile.WriteLine(tle.line1);
+                            outputFile.WriteLine(tle.line2);
+                    }
                 }
-
-                outputFile.Close();
             
             }
             catch

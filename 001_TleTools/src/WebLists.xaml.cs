@@ -81,8 +81,7 @@ namespace TleTools
 
         /// <summary>
         /// Overwrites the whole sources file with one line per grid row, in the form "URL,
-        /// FileName, Use". Returns true on any failure; the callers ignore this value, so a failed
-        /// save is silent.
+        /// FileName, Use". Returns true on any failure, which is shown in a message box.
         /// </summary>
         public bool WriteWebListsDataToFile()
         {
@@ -91,26 +90,24 @@ namespace TleTools
 
             try
             {
-                // If a write throws, the writer is not closed, so the file can stay locked and
-                // partly written until it is garbage collected.
-                System.IO.StreamWriter file = new System.IO.StreamWriter(dataPath + @"\Configuration\" + "WebDataSources.txt");
-
-                foreach (DataRow row in WebListsTable.Rows)
+                using (System.IO.StreamWriter file = new System.IO.StreamWriter(dataPath + @"\Configuration\" + "WebDataSources.txt"))
                 {
-                    // Since the grid shows file names only, any folder part of an earlier local
-                    // path is not written back.
-                    outputString = row["URL"].ToString().Trim() + ", " +
-                        row["FileName"].ToString().Trim() + ", " +
-                        row["Use"].ToString().Trim();
+                    foreach (DataRow row in WebListsTable.Rows)
+                    {
+                        // Since the grid shows file names only, any folder part of an earlier local
+                        // path is not written back.
+                        outputString = row["URL"].ToString().Trim() + ", " +
+                            row["FileName"].ToString().Trim() + ", " +
+                            row["Use"].ToString().Trim();
 
-                    file.WriteLine(outputString);
+                        file.WriteLine(outputString);
+                    }
                 }
-                    
-                file.Close();
             }
             catch (Exception)
             {
                 error = true;
+                MessageBox.Show("Unable to write:\n\n" + dataPath + @"\Configuration\" + "WebDataSources.txt", "Web Lists Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
             return error;

@@ -82,7 +82,7 @@ namespace TleTools.Tests
 
         // G7 and G8 read WebDataSources.txt
         [Fact]
-        public void WebDataSourcesSkipCommentLinesAndStopAtABlankLine()
+        public void WebDataSourcesSkipCommentAndBlankLines()
         {
             // The code joins the folder and file name with a backslash, which on Linux is part of one file name.
             string dataPath = Path.Combine(folder, "TleTools");
@@ -97,22 +97,23 @@ namespace TleTools.Tests
 
             List<WebSourcesData> sources = Files.ReturnWebDataSourceList(dataPath);
 
-            Assert.Equal(2, sources.Count);
+            Assert.Equal(3, sources.Count);
             Assert.Equal("http://example.test/amateur.txt", sources[0].webUrl);
             Assert.Equal(dataPath + @"\SatData\WebLists\Celestrak-Amateur.txt", sources[0].localFileName);
             Assert.Equal("YES", sources[0].check);
             Assert.Equal(dataPath + @"\SatData\WebLists\Weather.txt", sources[1].localFileName);
             Assert.Equal("NO", sources[1].check);
+            Assert.Equal("http://example.test/after-blank.txt", sources[2].webUrl);
         }
 
         // G7 downloads each web list, then writes it for G6
         [Fact]
-        public void WebListsAreDownloadedSkippingAllFileHeadersDroppingMalformedBlocksAndRefusingRedirects()
+        public void WebListsAreDownloadedSkippingAllFileHeadersAndBlankLinesDroppingMalformedBlocksAndRefusingRedirects()
         {
             int port = Programs.FreePort();
             string url = "http://127.0.0.1:" + port + "/";
             string[] allFile = new[] { "Header line one", "Header line two" }.Concat(Iss).Concat(Oscar7).ToArray();
-            string[] malformed = Iss.Concat(new[] { "NOT A TLE", "x 1", "y 2" }).Concat(Oscar7).ToArray();
+            string[] malformed = Iss.Concat(new[] { "NOT A TLE", "   ", "x 1", "y 2" }).Concat(Oscar7).ToArray();
 
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(url);
@@ -138,7 +139,9 @@ namespace TleTools.Tests
                         continue;
                     }
                     byte[] body = Encoding.ASCII.GetBytes(string.Join("\r\n", path == "/sats.all" ? allFile : malformed));
-                    context.Response.ContentLength64 = body.Length;
+                    context.Response.SendChunked = path == "/chunked.txt";
+                    if (!context.Response.SendChunked)
+                        context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
@@ -152,6 +155,7 @@ namespace TleTools.Tests
                 Assert.Equal(Iss[1], all[0].line1);
 
                 Assert.Equal(new[] { "ISS (ZARYA)", "AO-07" }, Web.LoadTleDataList(url + "malformed.txt").Select(x => x.satName));
+                Assert.Equal(new[] { "ISS (ZARYA)", "AO-07" }, Web.LoadTleDataList(url + "chunked.txt").Select(x => x.satName));
                 Assert.Empty(Web.LoadTleDataList(url + "moved.txt"));
 
                 string file = Path.Combine(folder, "Celestrak-Amateur.txt");
