@@ -35,15 +35,24 @@ namespace TleTools
 
         /// <summary>
         /// Uploads the file as text re-encoded to UTF-8, so binary files are not sent byte for
-        /// byte. Returns the FTP status code name, or "ERROR" when no response was received; a
-        /// failed send alone does not produce "ERROR".
+        /// byte. Returns the FTP status code name, or "ERROR" when no response was received, as
+        /// for a destination that is no FTP address; a failed send alone does not produce "ERROR".
         /// </summary>
         public static string FtpToServer(string filePath, string ftpPath, string ftpUserName, string ftpPassword)
         {
             bool sentError = false;
             bool receivedError = false;
             
-            FtpWebRequest request = (FtpWebRequest)WebRequest.Create(ftpPath);
+            FtpWebRequest request = null;
+
+            try
+            {
+                request = (FtpWebRequest)WebRequest.Create(ftpPath);
+            }
+            catch
+            {
+                return "ERROR";
+            }
             request.Method = "STOR";
             request.Credentials = new NetworkCredential(ftpUserName, ftpPassword);
 

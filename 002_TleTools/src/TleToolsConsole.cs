@@ -25,8 +25,8 @@ namespace TleTools
             // Setup folders and config file on first run
             if (Files.InitProgramDataFiles(dataPath) == true)
             {
-                // InitProgramDataFiles returning true means failure, but the message added here is
-                // lost because okLogString is overwritten a few lines below.
+                // InitProgramDataFiles returning true means failure; the ok log takes the message
+                // from the error log once its header has been written below.
                 string temp = "-- ERROR --  (InitProgramDataFiles(dataPath))" + "\r\n" + "\r\n";
                 okLogString += temp;
                 errorLogString += temp;
@@ -35,10 +35,10 @@ namespace TleTools
             // Read credentials and where to store TLE data
             string showMessage = showWindowTitleString + " (" + DateTime.Now.ToString("M/d/yyyy h:mm tt") + " Local" +
                                  ") (" + DateTime.UtcNow.ToString("M/d/yyyy H:mm UTC") + ")";
-            // Assignment, not append, so the log always starts with this header line; anything
-            // appended to okLogString before this point is discarded.
+            // Assignment, not append, so the log always starts with this header line, followed by
+            // the errors found so far.
             okLogString = showMessage;
-            okLogString = okLogString + "\r\n" + "Program Data Path:  " + dataPath + "\r\n" + "\r\n";
+            okLogString = okLogString + "\r\n" + "Program Data Path:  " + dataPath + "\r\n" + "\r\n" + errorLogString;
 
             // Every option read later is looked up by key with the indexer, so a missing key
             // throws KeyNotFoundException even when the count check passes.
@@ -316,6 +316,7 @@ namespace TleTools
                                             int checkOkCount = 0;
                                             int checkFailCount = 0;
                                             List<string> checkFailNameList = new List<string>();
+                                            List<TleData> checkFailTleList = new List<TleData>();
                                             foreach (TleData tleData in spaceTrackTleDataCollection)
                                             {
                                                 tleInfo = tleData;
@@ -345,9 +346,10 @@ namespace TleTools
                                                     errorLogString += temp;
                                                     checkFailCount++;
 
-                                                    // Failures are recorded by name, and removal below
-                                                    // is also by name.
+                                                    // Failures are reported by name and removed as the
+                                                    // failing sets themselves.
                                                     checkFailNameList.Add(tleInfo.satName);
+                                                    checkFailTleList.Add(tleInfo);
                                                 }
                                             }
 
@@ -360,10 +362,9 @@ namespace TleTools
                                                         temp = "  -- " + satName + " Removed from TLE list." + "\r\n";
                                                         okLogString += temp;
                                                         errorLogString += temp;
-                                                        // RemoveAll drops every entry with this name, so
-                                                        // other satellites that share the name are removed
-                                                        // too.
-                                                        spaceTrackTleDataCollection.RemoveAll(x => x.satName == satName);
+                                                        // Only the failing sets go, so a good set that
+                                                        // shares the name stays.
+                                                        spaceTrackTleDataCollection.RemoveAll(x => checkFailTleList.Contains(x));
                                                     }
                                             }
                                             else
@@ -404,8 +405,12 @@ namespace TleTools
                                         {
                                             // The error log records the SpaceTrackTleLists source
                                             // path first and then the TleLists path that failed.
+                                            // Copy and FTP are skipped, since they would send a
+                                            // stale or missing file.
                                             temp = "  -- ERROR -- file write error for" + "\r\n" + "  " + dataPath + @"\SatData\TleLists\" + fileNameFromArray + "\r\n";
                                             errorLogString = errorLogString + dataPath + @"\SatData\SpaceTrackTleLists\" + fileNameFromArray + "\r\n" + temp + "\r\n";
+                                            okLogString += temp;
+                                            continue;
                                         }
                                         else
                                         {
@@ -553,9 +558,8 @@ namespace TleTools
                                             Console.Write("  FTP Upload" + "\r\n" + "\r\n");
                                             string ftpDestination = null;
                                             // Same trailing-separator rule as the copy paths,
-                                            // using a forward slash for FTP; an empty destination
-                                            // makes Substring throw.
-                                            if (Options["FTP Destination"].Substring(Options["FTP Destination"].Trim().Length - 1) != "/")
+                                            // using a forward slash for FTP.
+                                            if (Options["FTP Destination"].Trim().EndsWith("/") == false)
                                                 ftpDestination = Options["FTP Destination"] + @"/" + fileNameFromArray;
                                             else
                                                 ftpDestination = Options["FTP Destination"] + fileNameFromArray;
@@ -713,7 +717,8 @@ namespace TleTools
             Console.WriteLine(okLogString);
 
             // Write event to file
-            if (bool.Parse(Options["Advanced"]) == true)
+            // A short options file may lack Advanced; its error is then in LogFile.txt only.
+            if (Options.ContainsKey("Advanced") && bool.Parse(Options["Advanced"]) == true)
             {
                 try
                 {

@@ -117,7 +117,7 @@ namespace TleTools.Tests
 
         // C5
         [Fact]
-        public void FtpUploadsTheListToTheServer()
+        public void FtpUploadsTheListToTheServerAndReportsAnEmptyDestination()
         {
             using (ConsoleUser user = new ConsoleUser())
             {
@@ -136,6 +136,9 @@ namespace TleTools.Tests
                     Assert.Contains("FTP Upload OK  (response.StatusCode: ClosingData)", log);
                     Assert.Equal(File.ReadAllText(user.TleListPath("Amateur.txt")),
                                  File.ReadAllText(Path.Combine(ftpFolder, "Amateur.txt")));
+
+                    user.SetOptions("FTP Destination", "");
+                    Assert.Contains("-- ERROR -- FTP TRANSFER (response.StatusCode: ERROR)", user.Run());
                 }
             }
         }
@@ -239,6 +242,9 @@ namespace TleTools.Tests
                 Assert.Contains("-- ERROR -- Files.ReadDictionaryFromFile()", log);
                 Assert.DoesNotContain("Space Track", log);
                 Assert.DoesNotContain("Email", log);
+
+                File.WriteAllLines(user.OptionsFile, new[] { "Space Track Update, True" });
+                Assert.Contains("-- ERROR -- Files.ReadDictionaryFromFile()", user.Run());
             }
         }
 
