@@ -201,14 +201,7 @@ namespace TleTools
 
         private void ScheduleTaskMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            try
-            {
-                ScheduleTask();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show("ERROR - Task not scheduled.\n\n" + ex.Message + "\n\n", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
+            ScheduleTaskButton_Click(sender, e);
         }
 
         private void ExitMenuItem_Click(object sender, RoutedEventArgs e)

@@ -28,7 +28,6 @@ namespace TleTools
                 // InitProgramDataFiles returning true means failure; the ok log takes the message
                 // from the error log once its header has been written below.
                 string temp = "-- ERROR --  (InitProgramDataFiles(dataPath))" + "\r\n" + "\r\n";
-                okLogString += temp;
                 errorLogString += temp;
             }
 
@@ -315,7 +314,6 @@ namespace TleTools
                                             Console.Write("  TLE Check" + "\r\n");
                                             int checkOkCount = 0;
                                             int checkFailCount = 0;
-                                            List<string> checkFailNameList = new List<string>();
                                             List<TleData> checkFailTleList = new List<TleData>();
                                             foreach (TleData tleData in spaceTrackTleDataCollection)
                                             {
@@ -346,9 +344,8 @@ namespace TleTools
                                                     errorLogString += temp;
                                                     checkFailCount++;
 
-                                                    // Failures are reported by name and removed as the
-                                                    // failing sets themselves.
-                                                    checkFailNameList.Add(tleInfo.satName);
+                                                    // Failures are kept as the failing sets, so removal
+                                                    // below spares a good set that shares the name.
                                                     checkFailTleList.Add(tleInfo);
                                                 }
                                             }
@@ -356,24 +353,22 @@ namespace TleTools
                                             if (bool.Parse(Options["Delete Bad TLEs"]) == true)
                                             {
                                                 // Delete bad TLEs
-                                                if (checkFailNameList.Count > 0)
-                                                    foreach (string satName in checkFailNameList)
+                                                if (checkFailTleList.Count > 0)
+                                                    foreach (TleData failedTle in checkFailTleList)
                                                     {
-                                                        temp = "  -- " + satName + " Removed from TLE list." + "\r\n";
+                                                        temp = "  -- " + failedTle.satName + " Removed from TLE list." + "\r\n";
                                                         okLogString += temp;
                                                         errorLogString += temp;
-                                                        // Only the failing sets go, so a good set that
-                                                        // shares the name stays.
-                                                        spaceTrackTleDataCollection.RemoveAll(x => checkFailTleList.Contains(x));
+                                                        spaceTrackTleDataCollection.Remove(failedTle);
                                                     }
                                             }
                                             else
                                             {
                                                 // Error reporting on bad TLEs
-                                                if (checkFailNameList.Count > 0)
-                                                    foreach (string satName in checkFailNameList)
+                                                if (checkFailTleList.Count > 0)
+                                                    foreach (TleData failedTle in checkFailTleList)
                                                     {
-                                                        temp = "  -- " + satName + " NOT removed from TLE list." + "\r\n";
+                                                        temp = "  -- " + failedTle.satName + " NOT removed from TLE list." + "\r\n";
                                                         okLogString += temp;
                                                         errorLogString += temp;
                                                     }
