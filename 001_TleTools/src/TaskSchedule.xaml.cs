@@ -166,8 +166,9 @@ namespace TleTools
 
             dlg.Title = "Select Path to TleToolsConsole.exe";
 
-            // When startupPath is null, the dialog opens in its default folder.
-            if (File.Exists(startupPath) == true)
+            // When startupPath is null, the dialog opens in its default folder. A path the user
+            // typed stays in the box.
+            if (File.Exists(startupPath) == true && String.IsNullOrWhiteSpace(FilePathTextBox.Text) == true)
             {
                 FilePathTextBox.Text = startupPath;
             }

@@ -237,9 +237,8 @@ namespace TleTools
                                         bool noradError = false;
                                         foreach (NameNoradData nameNoradDataBeingProcessed in nameNoradDataList)
                                         {
-                                            // Compared with the untrimmed noradNumber from the
-                                            // file, so an entry with padding spaces shows up here
-                                            // as missing even though the request used it.
+                                            // Files.ReturnNameNoradListFromFile trims noradNumber,
+                                            // so an entry with padding spaces matches here too.
                                             if (spaceTrackNoradList.Exists(x => x ==
                                                                                 nameNoradDataBeingProcessed.noradNumber) == false)
                                             {
@@ -637,7 +636,6 @@ namespace TleTools
                 {
                     string temp = "  SpaceTrack Update: OFF" + "\r\n";
                     okLogString += temp;
-                    errorLogString += temp;
                 }
 
                 // Email results if desired.
