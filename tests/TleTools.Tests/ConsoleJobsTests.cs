@@ -31,7 +31,7 @@ namespace TleTools.Tests
                     Assert.True(Directory.Exists(Path.Combine(user.DataPath, folder)), folder);
                 }
 
-                string resources = Path.Combine(Programs.Root, "001_TleTools", "src", "Resources");
+                string resources = Path.Combine(Programs.Root, "TleTools", "src", "Resources");
                 foreach (string file in new[] { "Options.txt", "WebDataSources.txt" })
                 {
                     Assert.Equal(File.ReadAllLines(Path.Combine(resources, file)),
