@@ -192,20 +192,20 @@ namespace TleTools
         /// <returns></returns>
         public static List<NameNoradData> ReturnNameNoradList(List<TleData> tleList)
         {
-            List<NameNoradData> tleDataList = new List<NameNoradData>();
-            NameNoradData tleData;
+            List<NameNoradData> nameNoradList = new List<NameNoradData>();
+            NameNoradData nameNorad;
 
             foreach (TleData tle in tleList)
             {
-                tleData.satName = tle.satName.Trim();
+                nameNorad.satName = tle.satName.Trim();
                 // The number is taken from fixed columns: after trimming, characters 2 to 6 of
                 // line 1. For "1 25544U 98067A ..." this gives "25544". A line 1 shorter than
                 // seven characters throws.
-                tleData.noradNumber = tle.line1.Trim().Substring(2,5);
-                tleDataList.Add(tleData);
+                nameNorad.noradNumber = tle.line1.Trim().Substring(2,5);
+                nameNoradList.Add(nameNorad);
                 
             }
-            return tleDataList;
+            return nameNoradList;
         }
 
         /// <summary>

@@ -212,13 +212,13 @@ namespace TleTools
         /// </summary>
         private void CheckForUpdate()
         {
-            string tempString = Web.GetCurrentVersionNumber();
+            string currentVersionString = Web.GetCurrentVersionNumber();
 
-            if (tempString != null)
+            if (currentVersionString != null)
             {
                 // Any difference in the version text, older or newer, triggers the prompt; the
                 // versions are not ordered.
-                if (tempString.Trim() == versionString.Trim())
+                if (currentVersionString.Trim() == versionString.Trim())
                 {
                     return;
                 }

@@ -422,7 +422,7 @@ namespace TleTools {
             UpdateWebLists();
         }
 
-        private void NewSpaceTrackListButtonButton_Click(object sender, RoutedEventArgs e) {
+        private void NewSpaceTrackListButton_Click(object sender, RoutedEventArgs e) {
             if (SpaceTrackListNameTextBox.Text.Length < 1 || !SpaceTrackListNameTextBox.Text.ToUpper().Contains(".TXT")) {
                 MessageBox.Show("You must enter a name for the new list\nin the 'Space Track List Name' text box.\nThe file name must have a .txt extension.\n\n", "Error", MessageBoxButton.OKCancel, MessageBoxImage.Hand);
                 return;

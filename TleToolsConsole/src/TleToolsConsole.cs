@@ -224,14 +224,14 @@ namespace TleTools
                                                 delegate(TleData s1, TleData s2) { return s1.satName.CompareTo(s2.satName); });
 
                                         List<string> spaceTrackNoradList = new List<string>();
-                                        foreach (TleData line in spaceTrackTleDataCollection)
+                                        foreach (TleData tleData in spaceTrackTleDataCollection)
                                         {
                                             // TLE line 1 has the line number in column 1 and the
                                             // catalog number in columns 3 to 7, so Substring(2, 5)
                                             // takes those five characters; "1 25544U ..." gives
                                             // "25544".
-                                            string spaceTleData3 = line.line1.Trim().Substring(2, 5).Trim();
-                                            spaceTrackNoradList.Add(spaceTleData3);
+                                            string spaceTrackNoradNumberString = tleData.line1.Trim().Substring(2, 5).Trim();
+                                            spaceTrackNoradList.Add(spaceTrackNoradNumberString);
                                         }
 
                                         bool noradError = false;
