@@ -233,12 +233,12 @@ namespace TleTools {
 
                 foreach (WebSourcesData webSourcesDataElem in webDataSourceList) {
                     if (webSourcesDataElem.check.ToUpper() == "YES") {
-                        HttpWebResponse response = default(HttpWebResponse);
+                        HttpWebResponse response = null;
                         string responseURI = null;
                         bool pingError = false;
                         try {
                             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(webSourcesDataElem.webUrl);
-                            response = (HttpWebResponse)(request.GetResponse());
+                            response = (HttpWebResponse)request.GetResponse();
                             responseURI = response.ResponseUri.ToString();
                             response.Close();
                         }

@@ -305,7 +305,6 @@ namespace TleTools
 
                                         if (bool.Parse(Options["TLE Check"]) == true)
                                         {
-                                            TleData tleInfo;
                                             // Added to the current UTC time, so the TLE is
                                             // propagated that many days ahead; an offset of 2
                                             // checks the position two days from now.
@@ -316,11 +315,6 @@ namespace TleTools
                                             List<TleData> checkFailTleList = new List<TleData>();
                                             foreach (TleData tleData in spaceTrackTleDataCollection)
                                             {
-                                                tleInfo = tleData;
-                                                newTleInfo.satName = tleInfo.satName;
-                                                newTleInfo.line1 = tleInfo.line1;
-                                                newTleInfo.line2 = tleInfo.line2;
-
                                                 DateTime dateTime = DateTime.UtcNow;
                                                 // Read and converted on every pass; a non-numeric
                                                 // offset throws here and is not caught.
@@ -329,14 +323,14 @@ namespace TleTools
 
                                                 // CheckTle returns true when propagation fails, so
                                                 // false counts as a good TLE.
-                                                bool result = CheckTle(newTleInfo, dateTime);
+                                                bool result = CheckTle(tleData, dateTime);
                                                 if (result == false)
                                                 {
                                                     checkOkCount++;
                                                 }
                                                 else
                                                 {
-                                                    temp = "  -- " + tleInfo.satName +
+                                                    temp = "  -- " + tleData.satName +
                                                            " Problem detected in TLE Check (offset +" + tleCheckOffset +
                                                            " day(s))\r\n";
                                                     okLogString += temp;
@@ -345,7 +339,7 @@ namespace TleTools
 
                                                     // Failures are kept as the failing sets, so removal
                                                     // below spares a good set that shares the name.
-                                                    checkFailTleList.Add(tleInfo);
+                                                    checkFailTleList.Add(tleData);
                                                 }
                                             }
 
@@ -765,7 +759,7 @@ namespace TleTools
                 Zeptomoby.OrbitTools.Orbit orbit = new Zeptomoby.OrbitTools.Orbit(tle);
                 // Minutes since the TLE epoch at the given time; a negative value means the time
                 // is before the epoch.
-                double tSince = Convert.ToDouble(orbit.TPlusEpoch(dateTime).TotalMinutes);
+                double tSince = orbit.TPlusEpoch(dateTime).TotalMinutes;
 
                 Zeptomoby.OrbitTools.EciTime eci = orbit.GetPosition(tSince);
                 Zeptomoby.OrbitTools.GeoTime geo = new Zeptomoby.OrbitTools.GeoTime(eci);
