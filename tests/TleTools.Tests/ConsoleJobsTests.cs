@@ -7,8 +7,7 @@ using Xunit;
 namespace TleTools.Tests
 {
     /// <summary>
-    /// The console's jobs (C1-C7 in JOBS.md) and the rules they rest on, through TleToolsConsole.exe
-    /// as a user starts it.
+    /// The console's jobs and the rules they rest on, through TleToolsConsole.exe as a user starts it.
     /// </summary>
     public class ConsoleJobsTests : IClassFixture<SpaceTrackFixture>
     {
@@ -19,7 +18,6 @@ namespace TleTools.Tests
             this.spaceTrack = spaceTrack;
         }
 
-        // C1
         [Fact]
         public void FirstRunCreatesTheDataFoldersAndSeedsTheSettingsWithoutOverwritingThem()
         {
@@ -44,7 +42,7 @@ namespace TleTools.Tests
             }
         }
 
-        // C2, and a number Space Track has no set for
+        // Also a number Space Track has no set for
         [Fact]
         public void UpdateWritesEachListWithTheSetsFromSpaceTrackUnderTheListsNames()
         {
@@ -67,7 +65,6 @@ namespace TleTools.Tests
             }
         }
 
-        // C3
         [Fact]
         public void TleCheckFindsTheDecayingSetAndRemovesItOnlyWhenDeleteBadTlesIsOn()
         {
@@ -92,7 +89,6 @@ namespace TleTools.Tests
             }
         }
 
-        // C4, with a path that fails
         [Fact]
         public void FileCopyCopiesTheListToEachPathAndReportsAFailingOne()
         {
@@ -115,7 +111,6 @@ namespace TleTools.Tests
             }
         }
 
-        // C5
         [Fact]
         public void FtpUploadsTheListToTheServerAndReportsAnEmptyDestination()
         {
@@ -143,7 +138,6 @@ namespace TleTools.Tests
             }
         }
 
-        // C6, and "Email Only Errors" with no errors
         [Fact]
         public void EmailSendsTheLogAndOnlyErrorsSendsNothingWithoutErrors()
         {
@@ -175,7 +169,6 @@ namespace TleTools.Tests
             }
         }
 
-        // C7
         [Fact]
         public void LogFileHoldsTheLastRunAndTheEventsLogTheHistoryInAdvancedMode()
         {

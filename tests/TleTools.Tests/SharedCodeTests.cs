@@ -10,8 +10,7 @@ using Xunit;
 namespace TleTools.Tests
 {
     /// <summary>
-    /// The shared code the desktop program's windows (G1-G10 in JOBS.md) rest on, called as they
-    /// call it.
+    /// The shared code the desktop program's windows rest on, called as they call it.
     /// </summary>
     public sealed class SharedCodeTests : IDisposable
     {
@@ -30,7 +29,7 @@ namespace TleTools.Tests
             Directory.Delete(folder, true);
         }
 
-        // G6 reads web lists and seeds its first list from Celestrak-Amateur.txt
+        // The Space Track Lists window reads web lists and seeds its first list from Celestrak-Amateur.txt
         [Fact]
         public void TleFilesAreReadInThreesDroppingAnIncompleteGroup()
         {
@@ -45,7 +44,7 @@ namespace TleTools.Tests
             Assert.Empty(Files.ReturnTleDataList(Path.Combine(folder, "missing.txt")));
         }
 
-        // G6 Save, read back by the window and by the console
+        // The Space Track Lists window's Save, read back by the window and by the console
         [Fact]
         public void NameNoradListsRoundTripThroughTheirFile()
         {
@@ -64,7 +63,7 @@ namespace TleTools.Tests
             Assert.Null(Files.ReturnNameNoradListFromFile(Path.Combine(folder, "missing.txt")));
         }
 
-        // G4 and G5 save Options.txt, which the console reads
+        // File > Advanced and the Options window save Options.txt, which the console reads
         [Fact]
         public void OptionsRoundTripThroughTheirFile()
         {
@@ -80,7 +79,7 @@ namespace TleTools.Tests
             Assert.True(Files.WriteDictionaryToFile(options, Path.Combine(folder, "missing", "Options.txt")));
         }
 
-        // G7 and G8 read WebDataSources.txt
+        // Update Web Lists and the Web Lists window read WebDataSources.txt
         [Fact]
         public void WebDataSourcesSkipCommentAndBlankLines()
         {
@@ -106,7 +105,7 @@ namespace TleTools.Tests
             Assert.Equal("http://example.test/after-blank.txt", sources[2].webUrl);
         }
 
-        // G7 downloads each web list, then writes it for G6
+        // Update Web Lists downloads each web list, then writes it for the Space Track Lists window
         [Fact]
         public void WebListsAreDownloadedSkippingAllFileHeadersAndBlankLinesDroppingMalformedBlocksAndRefusingRedirects()
         {
@@ -169,7 +168,7 @@ namespace TleTools.Tests
             }
         }
 
-        // G5 stores passwords that the console decrypts
+        // The Options window stores passwords that the console decrypts
         [Fact]
         public void PasswordsRoundTripThroughStringEncrypt()
         {
